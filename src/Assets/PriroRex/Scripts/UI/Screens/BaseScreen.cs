@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace PriroRex
+{
+    public abstract class BaseScreen : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace PriroRex
+{
+    public class BuiltRoom
+    {
+        public Room Room;
+        public Door[] Doors;
+        public Vector3 PlayerSpawn;
+    }
+}

@@ -1,0 +1,7 @@
+namespace PriroRex
+{
+    public class ShamanCirclePoint : HubPoint
+    {
+        protected override void OnInteract() => ServiceLocator.Get<IScreenService>().Show<UpgradeScreen>();
+    }
+}

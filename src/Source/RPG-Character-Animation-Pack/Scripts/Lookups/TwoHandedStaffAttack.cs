@@ -1,0 +1,13 @@
+namespace RPGCharacterAnims.Lookups
+{
+	public enum TwoHandedStaffAttack
+	{
+		Unknown,
+		Attack1,
+		Attack2,
+		Attack3,
+		Attack4,
+		Attack5,
+		Attack6,
+	}
+}
