@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace PriroRex
+{
+    public interface IVfxService
+    {
+        void Play(VfxType type, Vector3 position, Quaternion rotation);
+    }
+}

@@ -1,0 +1,7 @@
+namespace PriroRex
+{
+    public interface ISceneRegisterable
+    {
+        void RegisterSelf();
+    }
+}

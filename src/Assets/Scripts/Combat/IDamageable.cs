@@ -1,0 +1,7 @@
+namespace PriroRex
+{
+    public interface IDamageable
+    {
+        void TakeDamage(DamageData data);
+    }
+}

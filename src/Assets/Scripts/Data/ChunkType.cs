@@ -1,0 +1,4 @@
+namespace PriroRex
+{
+    public enum ChunkType { Floor, Wall, Pillar, WallWithDoor, Obstacle }
+}

@@ -1,0 +1,4 @@
+namespace PriroRex
+{
+    public enum ShapeType { Rect, CornerCut, UShape, OShape }
+}

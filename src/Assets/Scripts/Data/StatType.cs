@@ -1,0 +1,4 @@
+namespace PriroRex
+{
+    public enum StatType { MaxHP, Damage, DashCharges, ReviveCount, MemoryGainRate }
+}

@@ -1,0 +1,8 @@
+namespace PriroRex
+{
+    public interface ISkillEffect
+    {
+        void Apply(PlayerController player, int level);
+        void Remove(PlayerController player);
+    }
+}

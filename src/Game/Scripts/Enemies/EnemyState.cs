@@ -1,0 +1,4 @@
+namespace PriroRex
+{
+    public enum EnemyState { Idle, Patrol, Chase, Attack, Dead }
+}

@@ -1,0 +1,4 @@
+namespace PriroRex
+{
+    public enum GameState { None, Death }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace PriroRex
+{
+    public interface ICameraService
+    {
+        void SetFollowTarget(Transform target);
+        void Shake(float intensity, float duration);
+        void SnapToBounds(Bounds bounds);
+    }
+}

@@ -1,0 +1,7 @@
+namespace PriroRex
+{
+    public interface ILocalizationService
+    {
+        string Get(string key, params object[] args);
+    }
+}

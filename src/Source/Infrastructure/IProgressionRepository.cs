@@ -1,0 +1,9 @@
+namespace PriroRex
+{
+    public interface IProgressionRepository
+    {
+        SaveData Load();
+        void Save(SaveData data);
+        void Reset();
+    }
+}

@@ -1,0 +1,7 @@
+namespace PriroRex
+{
+    public interface ISaveService
+    {
+        void Save();
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace PriroRex
+{
+    [System.Serializable]
+    public class SfxMapping
+    {
+        public SfxType type;
+        public AudioClip[] clips;
+    }
+}
