@@ -14,6 +14,9 @@ namespace PriroRex.Example
     {
         public const string Help = "look | wait S | move X Y S | dash | attack | special | key e | key escape | goto NAME | click NAME | quit";
 
+        // A command's input is seen in one frame and shown in the next.
+        private const float FrameTime = 2f / 60f;
+
         private static InputAction Action(string name) => Assets.Input.FindActionMap("Player").FindAction(name);
         private static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
@@ -36,12 +39,12 @@ namespace PriroRex.Example
                 case "special": Press("SpecialAttack"); break;
                 case "key":
                     EngineHost.PressKey(words[1].ToLowerInvariant());
-                    EngineHost.Step();
+                    EngineHost.Run(FrameTime);
                     break;
                 case "goto": Goto(string.Join(" ", words.Skip(1)), output); break;
                 case "click":
                     if (!EngineHost.Click(words[1])) output.WriteLine($"no active button '{words[1]}'");
-                    EngineHost.Step();
+                    EngineHost.Run(FrameTime);
                     break;
                 case "quit":
                     EngineHost.QuitRequested = true;
@@ -59,7 +62,7 @@ namespace PriroRex.Example
         private static void Press(string action)
         {
             EngineHost.Perform(Action(action));
-            EngineHost.Step();
+            EngineHost.Run(FrameTime);
         }
 
         private static void Goto(string name, TextWriter output)
