@@ -6,6 +6,5 @@ namespace PriroRex
     {
         void SetFollowTarget(Transform target);
         void Shake(float intensity, float duration);
-        void SnapToBounds(Bounds bounds);
     }
 }

@@ -4,6 +4,5 @@ namespace PriroRex
     {
         SaveData Load();
         void Save(SaveData data);
-        void Reset();
     }
 }
