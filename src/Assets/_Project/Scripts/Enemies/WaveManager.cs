@@ -14,6 +14,7 @@ public class WaveManager : MonoBehaviour
     private int _currentWaveIndex;
     private int _aliveCount;
     private float _difficultyMultiplier = 1f;
+    private bool _spawning;
     /// <summary>
     /// Enemies spawned by this manager (across all waves), so their death subscriptions
     /// can be dropped when the manager is destroyed.
@@ -35,6 +36,7 @@ public void StartFirstWave()
 
 private IEnumerator RunWave(WaveConfig config)
 {
+    _spawning = true;
     Debug.Log($"[WaveManager] Starting wave {_currentWaveIndex + 1}/{_waves.Length}");
     foreach (var spawn in config.Spawns)
     {
@@ -56,13 +58,19 @@ private IEnumerator RunWave(WaveConfig config)
             yield return new WaitForSeconds(spawn.SpawnDelaySec);
         }
     }
+    _spawning = false;
+    if (_aliveCount == 0) HandleWaveCleared();
 }
 
 private void HandleEnemyDied()
 {
     _aliveCount = Mathf.Max(0, _aliveCount - 1);
-    if (_aliveCount > 0) return;
+    if (_aliveCount > 0 || _spawning) return;
+    HandleWaveCleared();
+}
 
+private void HandleWaveCleared()
+{
     // Wave cleared
     _currentWaveIndex++;
     if (_currentWaveIndex < _waves.Length)
