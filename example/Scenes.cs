@@ -240,7 +240,7 @@ namespace PriroRex.Example
             if (_floor != null) return _floor;
             var skeleton = Enemy("Skeleton", 40, 8, 3f, 1.5f, 1.2f, g => g.AddComponent<MeleeChaserBehavior>(), windup: 0.3f);
             var goblin = Enemy("Goblin", 30, 6, 4f, 1.2f, 1f, g => g.AddComponent<GoblinRusherBehavior>());
-            var ghost = Enemy("Ghost", 25, 7, 3.5f, 1.5f, 1.2f, g => g.AddComponent<GhostErraticBehavior>());
+            var ghost = Enemy("Ghost", 25, 7, 3.5f, 3.5f, 1.2f, g => g.AddComponent<GhostErraticBehavior>());
             var demon = Enemy("Demon", 120, 12, 2.5f, 2f, 2f, g => Add<DemonSlamBehavior>(g,
                 ("telegraphPrefab", Telegraph("SlamTelegraph").GetComponent<TelegraphZone>()), ("impactVfx", Vfx("SlamImpact"))));
             var laser = Enemy("LaserDemon", 60, 5, 2.5f, 10f, 4f, g => Add<LaserDemonBehavior>(g,

@@ -14,6 +14,7 @@ namespace PriroRex
         [SerializeField] SkillCardWidget[] cards;          // 3 card widgets
         System.Action _onComplete;
         ISkillService _skillService;
+        PlayerController _player;
 
         public void RegisterSelf() { ServiceLocator.Get<IScreenService>().Register(this); _skillService = ServiceLocator.Get<ISkillService>(); _skillService.OnSkillPickRequested += OnPickRequested; }
         void OnDestroy() { if (_skillService != null) _skillService.OnSkillPickRequested -= OnPickRequested; }
@@ -31,6 +32,8 @@ namespace PriroRex
         {
             panel.SetActive(true);
             Time.timeScale = 0f;
+            _player = FindObjectOfType<PlayerController>();
+            if (_player != null) _player.InputBlocked = true;
             for (int i = 0; i < cards.Length; i++)
             {
                 if (i < options.Count)
@@ -57,6 +60,7 @@ namespace PriroRex
         void Hide()
         {
             Time.timeScale = 1f;
+            if (_player != null) _player.InputBlocked = false;
             panel.SetActive(false);
             // L.06c — invoca callback se set. Nullify per evitare double-invoke.
             var cb = _onComplete;
