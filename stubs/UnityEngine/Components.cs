@@ -28,7 +28,6 @@ namespace UnityEngine
         }
 
         public void SetPosition(int index, Vector3 position) => _positions[index] = position;
-        public Vector3 GetPosition(int index) => _positions[index];
     }
 
     public enum LightType { Spot, Directional, Point }
@@ -88,7 +87,6 @@ namespace UnityEngine
         [NonSerialized] private bool _stopped;
 
         public MainModule main => new MainModule(this);
-        public bool isPlaying => !_stopped;
 
         public struct MainModule
         {

@@ -145,7 +145,6 @@ namespace UnityEngine
             EngineHost.ApplyInput();
 
             Time.unscaledDeltaTime = dt;
-            Time.unscaledTime += dt;
             Time.deltaTime = dt * Time.timeScale;
             Time.time += Time.deltaTime;
 
@@ -373,7 +372,7 @@ namespace UnityEngine
             scenes.Clear();
             pendingScene = activeScene = null;
             _fixedAccumulator = 0f;
-            Time.time = Time.unscaledTime = 0f;
+            Time.time = 0f;
             Time.timeScale = 1f;
             Physics.Clear();
         }

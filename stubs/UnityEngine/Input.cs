@@ -39,15 +39,10 @@ namespace UnityEngine.InputSystem
 
         internal void Perform()
         {
-            if (enabled) performed?.Invoke(new CallbackContext(this));
+            if (enabled) performed?.Invoke(new CallbackContext());
         }
 
-        public struct CallbackContext
-        {
-            internal CallbackContext(InputAction action) => this.action = action;
-            public InputAction action { get; }
-            public T ReadValue<T>() where T : struct => action.ReadValue<T>();
-        }
+        public struct CallbackContext { }
     }
 
     public static class InputActionSetupExtensions

@@ -38,7 +38,6 @@ namespace UnityEngine
     {
         public Vector3 linearVelocity;
         public bool isKinematic;
-        public bool useGravity = true;
 
         public Vector3 position
         {
@@ -52,9 +51,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
-        public Transform transform => collider != null ? collider.transform : null;
     }
 
     public static class Physics
@@ -84,7 +80,7 @@ namespace UnityEngine
                 float distance = Mathf.Max(0f, along - Mathf.Sqrt(reach * reach - perpSqr));
                 if (distance > maxDistance || along < -reach || distance >= best) continue;
                 best = distance;
-                hitInfo = new RaycastHit { collider = c, distance = distance, point = origin + dir * distance };
+                hitInfo = new RaycastHit { collider = c };
             }
             return hitInfo.collider != null;
         }
@@ -132,8 +128,6 @@ namespace UnityEngine.AI
     public struct NavMeshHit
     {
         public Vector3 position { get; internal set; }
-        public float distance { get; internal set; }
-        public bool hit { get; internal set; }
     }
 
     // A flat walkable plane at y = 0.
@@ -145,7 +139,7 @@ namespace UnityEngine.AI
         {
             var onMesh = new Vector3(sourcePosition.x, 0f, sourcePosition.z);
             bool found = Mathf.Abs(sourcePosition.y) <= maxDistance;
-            hit = found ? new NavMeshHit { position = onMesh, distance = Mathf.Abs(sourcePosition.y), hit = true } : default;
+            hit = found ? new NavMeshHit { position = onMesh } : default;
             return found;
         }
     }
@@ -156,15 +150,12 @@ namespace UnityEngine.AI
         public float speed = 3.5f;
         public float acceleration = 8f;
         public float stoppingDistance;
-        public bool isStopped;
-        public bool updateRotation = true;
         private Vector3 _destination;
         private Vector3 _velocity;
         private bool _hasPath;
 
         public bool hasPath => _hasPath;
         public Vector3 destination { get => _destination; set => SetDestination(value); }
-        public bool isOnNavMesh => enabled;
 
         public float remainingDistance
         {
@@ -204,7 +195,7 @@ namespace UnityEngine.AI
             if (_hasPath)
             {
                 float dist = remainingDistance;
-                if (isStopped || dist <= stoppingDistance || dt <= 0f)
+                if (dist <= stoppingDistance || dt <= 0f)
                 {
                     _velocity = Vector3.zero;
                     return;
@@ -215,7 +206,7 @@ namespace UnityEngine.AI
                 float step = Mathf.Min(speed * dt, dist - stoppingDistance);
                 transform.position += dir * step;
                 _velocity = dir * (step / dt);
-                if (updateRotation) transform.rotation = Quaternion.LookRotation(dir);
+                transform.rotation = Quaternion.LookRotation(dir);
             }
             else if (_velocity != Vector3.zero)
             {
