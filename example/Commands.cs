@@ -101,10 +101,10 @@ namespace PriroRex.Example
             o.WriteLine("buttons: " + string.Join(", ", live.Select(g => g.GetComponent<Button>()).Where(b => b != null && b.interactable).Select(b => b.name)));
 
             if (player == null) return;
-            var near = live.Select(g => (g, d: Vector3.Distance(g.transform.position, player.transform.position)))
-                .Where(x => x.d < 25f && Describe(x.g) != null).OrderBy(x => x.d);
-            foreach (var (g, d) in near)
-                o.WriteLine($"  {g.name} at {d:0.0}m {Describe(g)}");
+            var near = live.Select(g => (g, d: Vector3.Distance(g.transform.position, player.transform.position), what: Describe(g)))
+                .Where(x => x.d < 25f && x.what != null).OrderBy(x => x.d);
+            foreach (var (g, d, what) in near)
+                o.WriteLine($"  {g.name} at {d:0.0}m {what}");
         }
 
         private static string Describe(GameObject g)

@@ -35,6 +35,9 @@ namespace UnityEngine
 
         internal static List<GameObject> Live() => _objects.Where(o => !o.destroyed && !o.isPrefab).ToList();
 
+        internal static List<T> ActiveComponents<T>() where T : Component =>
+            Live().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).Where(c => !c.destroyed).ToList();
+
         internal static void Register(GameObject go) => _objects.Add(go);
 
         // ---- lifecycle -------------------------------------------------------------------
@@ -133,7 +136,7 @@ namespace UnityEngine
         }
 
         internal static T FindObjectOfType<T>() where T : Object =>
-            Live().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().FirstOrDefault(c => !c.destroyed);
+            ActiveComponents<Component>().OfType<T>().FirstOrDefault();
 
         // ---- frame -------------------------------------------------------------------------
 
@@ -160,7 +163,7 @@ namespace UnityEngine
             Time.deltaTime = frameDelta;
 
             CallAll("Update");
-            foreach (var c in Live().Where(g => g.activeInHierarchy).SelectMany(g => g.components.ToList()))
+            foreach (var c in ActiveComponents<Component>())
                 if (!c.destroyed && c.go.activeInHierarchy) c.EngineUpdate();
             ResumeCoroutines();
             CallAll("LateUpdate");
@@ -172,8 +175,7 @@ namespace UnityEngine
         {
             for (int pass = 0; pass < 8; pass++)
             {
-                var pending = Live().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>())
-                    .Where(b => b.awoken && !b.started && b.enabled && !b.destroyed).ToList();
+                var pending = ActiveComponents<MonoBehaviour>().Where(b => b.awoken && !b.started && b.enabled).ToList();
                 if (pending.Count == 0) return;
                 foreach (var b in pending)
                 {

@@ -67,7 +67,7 @@ namespace UnityEngine.InputSystem
         public static Keyboard current { get; } = new Keyboard();
         internal readonly Dictionary<string, KeyControl> keys = new Dictionary<string, KeyControl>();
 
-        private KeyControl Key(string name) => keys.TryGetValue(name, out var k) ? k : keys[name] = new KeyControl();
+        internal KeyControl Key(string name) => keys.TryGetValue(name, out var k) ? k : keys[name] = new KeyControl();
         public KeyControl eKey => Key("e");
         public KeyControl escapeKey => Key("escape");
     }

@@ -58,7 +58,7 @@ namespace UnityEngine
         private static HashSet<(Collider, Collider)> _touching = new HashSet<(Collider, Collider)>();
 
         private static List<Collider> Colliders() =>
-            Engine.Live().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider>()).Where(c => c.Live).ToList();
+            Engine.ActiveComponents<Collider>().Where(c => c.enabled).ToList();
 
         private static bool InMask(Collider c, int mask) => (mask & (1 << c.go.layer)) != 0;
 
@@ -87,7 +87,7 @@ namespace UnityEngine
 
         internal static void Simulate(float dt)
         {
-            foreach (var rb in Engine.Live().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody>()).ToList())
+            foreach (var rb in Engine.ActiveComponents<Rigidbody>())
                 if (!rb.isKinematic && !rb.destroyed && rb.linearVelocity != Vector3.zero)
                     rb.transform.position += rb.linearVelocity * dt;
 
