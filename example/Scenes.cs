@@ -57,7 +57,10 @@ namespace PriroRex.Example
         public static GameObject Vfx(string name) => Prefab(name, go => go.AddComponent<ParticleSystem>());
 
         private static GameObject Popup() => _popup ??= Prefab("DamagePopup", go =>
-            Add<DamagePopup>(go, ("textMesh", go.AddComponent<TextMeshPro>())));
+        {
+            Add<DamagePopup>(go, ("textMesh", go.AddComponent<TextMeshPro>()));
+            go.AddComponent<Billboard>();
+        });
 
         private static GameObject Telegraph(string name) => Prefab(name, go =>
             Add<TelegraphZone>(go, ("ring", Obj("Ring", go.transform).transform)));
@@ -66,8 +69,10 @@ namespace PriroRex.Example
 
         private static void Camera()
         {
-            Obj("Main Camera").AddComponent<Camera>().gameObject.tag = "MainCamera";
-            Obj("CinemachineCamera").AddComponent<CinemachineCamera>();
+            var main = Obj("Main Camera");
+            main.AddComponent<Camera>().gameObject.tag = "MainCamera";
+            var offset = Obj("CinemachineCamera").AddComponent<CinemachineCamera>().FollowOffset;
+            main.transform.rotation = Quaternion.LookRotation(-offset); // looks down at the player along the follow offset
         }
 
         private static GameObject Player(Vector3 position)
@@ -177,6 +182,10 @@ namespace PriroRex.Example
                 Add<WeaponRackDisplay>(rack, ("weaponId", Assets.Weapons[i].WeaponId),
                     ("weaponModel", Obj($"RackModel_{Assets.Weapons[i].WeaponId}", rack.transform)));
             }
+
+            var lantern = Obj("Lantern");
+            lantern.transform.position = new Vector3(2, 2, -8);
+            Add<LanternLight>(lantern, ("lanternLight", lantern.AddComponent<Light>()));
         }
 
         private static void Point<T>(string name, Vector3 position, params (string, object)[] fields) where T : HubPoint
@@ -186,6 +195,7 @@ namespace PriroRex.Example
             Trigger(go, 1.5f);
             var hint = Obj($"{name}Hint", go.transform, false);
             Text($"{name}HintText", hint.transform, "hub.press_e", true);
+            hint.AddComponent<Billboard>();
             Add<T>(go, fields.Append(("interactionHint", hint)).ToArray());
         }
 

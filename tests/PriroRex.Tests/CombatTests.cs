@@ -250,6 +250,7 @@ namespace PriroRex.Tests
             var agent = enemy.GetComponent<NavMeshAgent>();
             play.Do("wait 0.5");
             Assert.False(Played("sfx_EnemyAggro"));
+            Assert.Equal(3f * 0.4f, agent.speed, 3); // patrols at 40 % of its MoveSpeed
 
             P.transform.position = enemy.transform.position + new Vector3(0f, 0f, -8f);
             play.Do("wait 0.1");

@@ -1,4 +1,4 @@
 namespace PriroRex
 {
-    public enum EnemyState { Idle, Patrol, Chase, Attack, Dead }
+    public enum EnemyState { Patrol, Idle, Chase, Attack, Dead }
 }
