@@ -25,33 +25,41 @@ namespace PriroRex.Example
         {
             var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0) return true;
-            switch (words[0].ToLowerInvariant())
+            try
             {
-                case "look": Look(output); break;
-                case "wait": EngineHost.Run(F(words[1])); break;
-                case "move":
-                    EngineHost.SetValue(Action("Move"), new Vector2(F(words[1]), F(words[2])));
-                    EngineHost.Run(F(words[3]));
-                    EngineHost.SetValue(Action("Move"), Vector2.zero);
-                    break;
-                case "dash": Press("Dash"); break;
-                case "attack": Press("Attack"); break;
-                case "special": Press("SpecialAttack"); break;
-                case "key":
-                    EngineHost.PressKey(words[1].ToLowerInvariant());
-                    EngineHost.Run(FrameTime);
-                    break;
-                case "goto": Goto(string.Join(" ", words.Skip(1)), output); break;
-                case "click":
-                    if (!EngineHost.Click(words[1])) output.WriteLine($"no active button '{words[1]}'");
-                    EngineHost.Run(FrameTime);
-                    break;
-                case "quit":
-                    EngineHost.QuitRequested = true;
-                    break;
-                default:
-                    output.WriteLine("Commands: " + Help);
-                    break;
+                switch (words[0].ToLowerInvariant())
+                {
+                    case "look": Look(output); break;
+                    case "wait": EngineHost.Run(F(words[1])); break;
+                    case "move":
+                        var (x, y, seconds) = (F(words[1]), F(words[2]), F(words[3])); // all read before the stick is held
+                        EngineHost.SetValue(Action("Move"), new Vector2(x, y));
+                        EngineHost.Run(seconds);
+                        EngineHost.SetValue(Action("Move"), Vector2.zero);
+                        break;
+                    case "dash": Press("Dash"); break;
+                    case "attack": Press("Attack"); break;
+                    case "special": Press("SpecialAttack"); break;
+                    case "key":
+                        EngineHost.PressKey(words[1].ToLowerInvariant());
+                        EngineHost.Run(FrameTime);
+                        break;
+                    case "goto": Goto(string.Join(" ", words.Skip(1)), output); break;
+                    case "click":
+                        if (!EngineHost.Click(words[1])) output.WriteLine($"no active button '{words[1]}'");
+                        EngineHost.Run(FrameTime);
+                        break;
+                    case "quit":
+                        EngineHost.QuitRequested = true;
+                        break;
+                    default:
+                        output.WriteLine("Commands: " + Help);
+                        break;
+                }
+            }
+            catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException)
+            {
+                output.WriteLine("Commands: " + Help); // an argument is missing or not a number
             }
             if (!EngineHost.QuitRequested) return true;
             EngineHost.Quit();

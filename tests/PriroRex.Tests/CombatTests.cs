@@ -77,6 +77,13 @@ namespace PriroRex.Tests
             Assert.InRange(PPos.x - start.x, 2.7f, 3.3f); // 6 m/s
             Assert.Equal(start.z, PPos.z, 3);
             Assert.Equal(1f, P.transform.forward.x, 2);
+
+            // a missing or bad argument shows the commands and leaves the stick released
+            Assert.True(play.Do("wait 0.5", "move 1 0", "move 1 0 x", "wait", "key", "click"));
+            Assert.Contains("Commands: ", play.Out.ToString());
+            start = PPos;
+            play.Do("wait 0.5");
+            Assert.Equal(start, PPos);
         }
 
         [Fact]
@@ -314,6 +321,22 @@ namespace PriroRex.Tests
             }
         }
 
+        [Theory]
+        [InlineData("Skeleton")]
+        [InlineData("Goblin")]
+        [InlineData("Ghost")]
+        [InlineData("Demon")]
+        public void AnEnemyKilledWhileItsStrikeWindsUpNeverLandsIt(string id)
+        {
+            using var play = Fight();
+            var enemy = Spawn(id, Ahead);
+            for (int i = 0; i < 600 && !Played("sfx_EnemyAttack"); i++) EngineHost.Step();
+            Assert.True(Played("sfx_EnemyAttack"));
+            P.Combat.DealDirectDamage(Hp(enemy), 1000f, DamageType.Physical);
+            play.Do("wait 0.9");
+            Assert.Equal(100, P.Health.CurrentHp);
+        }
+
         [Fact]
         public void ADeadEnemyDropsItsLootIntoTheRunAndItsBodyGoesAfterTheDeathDelay()
         {
@@ -468,7 +491,7 @@ namespace PriroRex.Tests
         }
 
         [Fact]
-        public void AnExhaustedCategoryFallsBackToAnotherCategory()
+        public void AnExhaustedCategoryFallsBackToAnotherCategoryAndNoSkillLeftSkipsThePick()
         {
             using var play = Fight();
             var might = Registry.GetByCategory(RuneCategory.Might);
@@ -478,6 +501,15 @@ namespace PriroRex.Tests
             var shown = CardNames();
             Assert.NotEmpty(shown);
             Assert.All(shown, n => Assert.DoesNotContain(n, might.Select(Name)));
+            play.Do("click Pick1");
+
+            foreach (var def in Registry.AllSkills) // every skill at max: the pick is skipped and play goes on
+                for (int i = 0; i < def.MaxLevel; i++) Skills.AddOrLevelUp(def);
+            bool done = false;
+            Skills.RequestSkillPick(RuneCategory.Might, () => done = true);
+            Assert.True(done);
+            Assert.False(Play.Find("SkillPickPanel").activeInHierarchy);
+            Assert.Equal(1f, Time.timeScale);
         }
 
         [Fact]

@@ -40,6 +40,7 @@ namespace PriroRex
             else if (state == EnemyState.Dead)
             {
                 _agent.ResetPath();
+                StopAllCoroutines(); // a scream that is winding up never lands
             }
         }
 

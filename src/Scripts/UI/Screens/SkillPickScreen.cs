@@ -30,6 +30,7 @@ namespace PriroRex
 
         void Show(System.Collections.Generic.List<SkillDef> options)
         {
+            if (options.Count == 0) { Hide(); return; } // every skill is at max level: nothing to pick
             panel.SetActive(true);
             Time.timeScale = 0f;
             _player = FindObjectOfType<PlayerController>();

@@ -81,7 +81,7 @@ namespace PriroRex
             {
                 var otherCategories = Enum.GetValues(typeof(RuneCategory))
                     .Cast<RuneCategory>()
-                    .Where(c => c != category)
+                    .Where(c => c != category && _registry.GetByCategory(c).Any(d => !_skills.Exists(s => s.SkillId == d.name && s.Level >= d.MaxLevel)))
                     .ToList();
                 if (otherCategories.Count == 0) return new List<SkillDef>();
                 var fallback = otherCategories[UnityEngine.Random.Range(0, otherCategories.Count)];

@@ -67,7 +67,7 @@ namespace PriroRex
                     Collider[] hits = Physics.OverlapSphere(point, 1.5f, LayerMask.GetMask("Enemy"));
                     foreach (var h in hits)
                     {
-                        EnemyController enemy = h.GetComponent<EnemyController>() ?? h.GetComponentInParent<EnemyController>();
+                        EnemyController enemy = h.GetComponentInParent<EnemyController>();
                         if (enemy == null) continue;
                         HealthComponent hp = enemy.GetComponent<HealthComponent>();
                         if (hp == null || hp.IsDead) continue;

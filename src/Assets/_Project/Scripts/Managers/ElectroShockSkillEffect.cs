@@ -35,7 +35,7 @@ namespace PriroRex
             Collider[] hits = Physics.OverlapSphere(center, _def.V2[Level], LayerMask.GetMask("Enemy"));
             foreach (var h in hits)
             {
-                EnemyController enemy = h.GetComponent<EnemyController>() ?? h.GetComponentInParent<EnemyController>();
+                EnemyController enemy = h.GetComponentInParent<EnemyController>();
                 if (enemy == null) continue;
                 HealthComponent health = enemy.GetComponent<HealthComponent>();
                 if (health == null || health.IsDead) continue;

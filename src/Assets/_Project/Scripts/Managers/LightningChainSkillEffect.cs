@@ -49,7 +49,7 @@ namespace PriroRex
             Collider[] hits = Physics.OverlapSphere(primary.transform.position, _def.V2[Level], LayerMask.GetMask("Enemy"));
             foreach (var h in hits)
             {
-                EnemyController enemy = h.GetComponent<EnemyController>() ?? h.GetComponentInParent<EnemyController>();
+                EnemyController enemy = h.GetComponentInParent<EnemyController>();
                 if (enemy == null || enemy == primary) continue;
 
                 HealthComponent stats = enemy.GetComponent<HealthComponent>();

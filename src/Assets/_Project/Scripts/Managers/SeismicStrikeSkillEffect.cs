@@ -37,7 +37,7 @@ namespace PriroRex
             Collider[] hits = Physics.OverlapSphere(center, range, LayerMask.GetMask("Enemy"));
             foreach (var h in hits)
             {
-                EnemyController enemy = h.GetComponent<EnemyController>() ?? h.GetComponentInParent<EnemyController>();
+                EnemyController enemy = h.GetComponentInParent<EnemyController>();
                 if (enemy == null) continue;
 
                 Vector3 pushDir = (h.transform.position - center);

@@ -50,6 +50,7 @@ namespace PriroRex
                     break;
                 case EnemyState.Dead:
                     _agent.ResetPath();
+                    StopAllCoroutines(); // a strike that is winding up never lands
                     break;
             }
         }

@@ -37,7 +37,10 @@ namespace PriroRex
                 _attackCooldown = _controller.Def.AttackWindup;
             }
             else if (state == EnemyState.Dead)
+            {
                 _agent.ResetPath();
+                StopAllCoroutines(); // a strike that is winding up never lands
+            }
         }
 
         public void OnUpdateState(EnemyState state)

@@ -39,6 +39,7 @@ namespace PriroRex
                     break;
                 case EnemyState.Dead:
                     _agent.ResetPath();
+                    StopAllCoroutines(); // a strike that is winding up never lands
                     break;
             }
         }
