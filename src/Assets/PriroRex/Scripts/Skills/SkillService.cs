@@ -71,17 +71,18 @@ namespace PriroRex
         {
             var candidates = new List<SkillDef>(_registry.GetByCategory(category));
 
-            candidates = candidates.Where(d =>
+            Func<SkillDef, bool> belowMaxLevel = d =>
             {
                 var existing = _skills.Find(s => s.SkillId == d.name);
                 return existing == null || existing.Level < d.MaxLevel;
-            }).ToList();
+            };
+            candidates = candidates.Where(belowMaxLevel).ToList();
 
             if (candidates.Count == 0)
             {
                 var otherCategories = Enum.GetValues(typeof(RuneCategory))
                     .Cast<RuneCategory>()
-                    .Where(c => c != category && _registry.GetByCategory(c).Any(d => !_skills.Exists(s => s.SkillId == d.name && s.Level >= d.MaxLevel)))
+                    .Where(c => c != category && _registry.GetByCategory(c).Any(belowMaxLevel))
                     .ToList();
                 if (otherCategories.Count == 0) return new List<SkillDef>();
                 var fallback = otherCategories[UnityEngine.Random.Range(0, otherCategories.Count)];
