@@ -66,7 +66,7 @@ namespace PriroRex.Tests
         private static List<string> CardNames() => Enumerable.Range(1, 3).Where(i => Play.Find("SkillCard" + i).activeInHierarchy)
             .Select(i => Play.Find<TextMeshProUGUI>($"SkillCard{i}Name").text).ToList();
 
-        // ---- J11 player control
+        // ---- player control
 
         [Fact]
         public void MoveWalksThePlayerAlongTheInput()
@@ -165,7 +165,7 @@ namespace PriroRex.Tests
             Assert.Equal(200, hp.CurrentHp);
         }
 
-        // ---- J12 player health and death
+        // ---- player health and death
 
         [Fact]
         public void DamageReductionLowersIncomingDamageUpToFullProtection()
@@ -236,7 +236,7 @@ namespace PriroRex.Tests
             Assert.Equal("HubScene", EngineHost.ActiveScene);
         }
 
-        // ---- J13 enemies
+        // ---- enemies
 
         [Fact]
         public void AnEnemyIsSpawnedWithHpAndDamageScaledByTheDifficultyMultiplier()
@@ -354,7 +354,7 @@ namespace PriroRex.Tests
             Assert.False(enemy);
         }
 
-        // ---- J14 status effects
+        // ---- status effects
 
         [Fact]
         public void FireDoTTicksOncePerSecondUntilItExpires()
@@ -441,7 +441,7 @@ namespace PriroRex.Tests
             Assert.Empty(enemy.GetComponentsInChildren<Light>());
         }
 
-        // ---- J15 skills
+        // ---- skills
 
         [Fact]
         public void ASkillPickShowsCardsOfTheCategoryPausesAndThePickAddsTheSkillAndResumes()
@@ -536,7 +536,7 @@ namespace PriroRex.Tests
             Assert.False(enemy.StatusEffects.HasEffect<FireDoTEffect>());
         }
 
-        // ---- J18 audio, VFX, camera
+        // ---- audio, VFX, camera
 
         [Fact]
         public void AMappedSfxPlaysItsClip()
@@ -607,7 +607,7 @@ namespace PriroRex.Tests
             Assert.True((cam.transform.position - (PPos + cam.FollowOffset)).magnitude < 1e-3f);
         }
 
-        // ---- rules the jobs rest on
+        // ---- rules the features rest on
 
         [Fact]
         public void TakeDamageIsIgnoredWhileInvincibleAndAfterDeath()

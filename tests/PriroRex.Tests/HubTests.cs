@@ -19,7 +19,7 @@ namespace PriroRex.Tests
         private static SaveData Saved(Play play) => JsonConvert.DeserializeObject<SaveData>(play.SaveJson);
         private static int Res(ResourceType type) => Play.Get<IResourceService>().Get(type);
 
-        // ---- J2 save and resume ----------------------------------------------------------------
+        // ---- save and resume ----------------------------------------------------------------
 
         [Fact]
         public void RepositoryRoundTripKeepsResourcesUpgradesUnlocksDialogueAndTheActiveRun()
@@ -84,7 +84,7 @@ namespace PriroRex.Tests
             Assert.Equal(rooms[0], rooms[1]);
         }
 
-        // ---- J3 localization -------------------------------------------------------------------
+        // ---- localization -------------------------------------------------------------------
 
         [Fact]
         public void LocalizationTranslatesKnownKeysFillsArgumentsAndSceneLabelsShowRussian()
@@ -116,7 +116,7 @@ namespace PriroRex.Tests
             finally { EngineHost.ResourcesPath = resources; }
         }
 
-        // ---- J4 hub points -----------------------------------------------------------------------
+        // ---- hub points -----------------------------------------------------------------------
 
         [Fact]
         public void HubPointShowsItsHintInRangeInteractsOnEAndEscapeThenExitConfirmQuitsAndSaves()
@@ -145,7 +145,7 @@ namespace PriroRex.Tests
             Assert.Equal(7, Saved(play).Ore);
         }
 
-        // ---- J5 NPC dialogue and beer -----------------------------------------------------------
+        // ---- NPC dialogue and beer -----------------------------------------------------------
 
         [Fact]
         public void GivingBeerAdvancesTheSmithOncePerVisitAndUnlocksTheHammerAtPhaseTwo()
@@ -212,7 +212,7 @@ namespace PriroRex.Tests
             Assert.False(dialogue.CanGiveBeer("hunter"));
         }
 
-        // ---- J6 brewer -----------------------------------------------------------------------------
+        // ---- brewer -----------------------------------------------------------------------------
 
         [Fact]
         public void BrewerTurnsTwentyOreIntoOneBeerAndRefusesWhenOreIsShort()
@@ -230,7 +230,7 @@ namespace PriroRex.Tests
             Assert.Contains("Not enough ore", play.Out.ToString());
         }
 
-        // ---- J7 shaman upgrades ----------------------------------------------------------------------
+        // ---- shaman upgrades ----------------------------------------------------------------------
 
         [Fact]
         public void ShamanRowsShowLevelAndCostBuyingSpendsMemoryAndTheBonusReachesTheNextDungeon()
@@ -255,7 +255,7 @@ namespace PriroRex.Tests
             Assert.Equal((120, 120), (Play.Player.Health.MaxHp, Play.Player.Health.CurrentHp));
         }
 
-        // ---- J8 arsenal ------------------------------------------------------------------------------
+        // ---- arsenal ------------------------------------------------------------------------------
 
         [Fact]
         public void ArsenalListsWeaponsWithLockedHintsEquipOpensThePopupAndRacksShowUnlockedOnes()
@@ -279,7 +279,7 @@ namespace PriroRex.Tests
             Assert.Equal(1f, Time.timeScale);
         }
 
-        // ---- J9 onboarding ---------------------------------------------------------------------------
+        // ---- onboarding ---------------------------------------------------------------------------
 
         [Fact]
         public void OnboardingPausesUntilOkReturnsNextLaunchAndDontShowKeepsItAway()
@@ -306,7 +306,7 @@ namespace PriroRex.Tests
             Assert.Equal(1f, Time.timeScale);
         }
 
-        // ---- J10 enter the deep ----------------------------------------------------------------------
+        // ---- enter the deep ----------------------------------------------------------------------
 
         [Fact]
         public void DeepEntryPanelConfirmStartsARunWithUpgradeRevivesAtRoomZeroInTheDungeon()
@@ -326,7 +326,7 @@ namespace PriroRex.Tests
             Assert.Contains("[DungeonRoomController] Room 0:", play.Out.ToString());
         }
 
-        // ---- J17 HUD -----------------------------------------------------------------------------------
+        // ---- HUD -----------------------------------------------------------------------------------
 
         [Fact]
         public void HudFollowsHealthResourcesAndSkillsAndShowsTheDoorPromptOnlyWhenAsked()
@@ -362,7 +362,7 @@ namespace PriroRex.Tests
             Assert.True(Active("EnterDoorPrompt"));
         }
 
-        // ---- rules the jobs rest on --------------------------------------------------------------------
+        // ---- rules the features rest on --------------------------------------------------------------------
 
         [Fact]
         public void SpendRefusesMoreThanHeldKeepsTheAmountAndRaisesNoChange()

@@ -17,7 +17,7 @@ namespace PriroRex
         public int CurrentRoomIndex;
         public RuneCategory CurrentRoomCategory;
 
-        // Per-run pickups (SAVE-02: reset on run end; Containers unlock OTD-02/03)
+        // Per-run pickups (reset on run end)
         public int OreCollectedThisRun;
         public int AncestralMemoryCollectedThisRun;
     }

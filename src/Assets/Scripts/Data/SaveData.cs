@@ -10,7 +10,7 @@ namespace PriroRex
         public int AncestralMemory;
         public Dictionary<string, int> UpgradeLevels = new();
         public List<string> WeaponUnlocks = new() { "Axe" };
-        // npcId → закрытых линий диалога; >=0: квестовый прогресс диалога, <0: new monument-плашка (S-20)
+        // npcId → закрытых линий диалога; >=0: квестовый прогресс диалога, <0: new monument-плашка
         public Dictionary<string,int> NpcDialogueState = new();
         public HashSet<string> NpcsBeerGivenThisVisit = new();
         public ActiveRunData ActiveRun;

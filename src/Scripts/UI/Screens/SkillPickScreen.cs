@@ -3,8 +3,8 @@ using UnityEngine;
 namespace PriroRex
 {
     /// <summary>
-    /// L.06c + L.07 — Skill pick modal per categoria. Si iscrive a ISkillService.OnSkillPickRequested:
-    /// chi chiama RequestPick passa la categoria attesa, lo screen mostra le opzioni della pool di
+    /// Skill pick modal per categoria. Si iscrive a ISkillService.OnSkillPickRequested:
+    /// chi chiama RequestSkillPick passa la categoria attesa, lo screen mostra le opzioni della pool di
     /// quella categoria e il player ne sceglie una. La callback `onComplete` viene invocata alla
     /// chiusura del modal, dopo la scelta.
     /// </summary>
@@ -63,7 +63,7 @@ namespace PriroRex
             Time.timeScale = 1f;
             if (_player != null) _player.InputBlocked = false;
             panel.SetActive(false);
-            // L.06c — invoca callback se set. Nullify per evitare double-invoke.
+            // Invoca callback se set. Nullify per evitare double-invoke.
             var cb = _onComplete;
             _onComplete = null;
             cb?.Invoke();

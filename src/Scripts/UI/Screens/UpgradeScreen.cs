@@ -4,7 +4,7 @@ using UnityEngine.UI;
 namespace PriroRex
 {
     /// <summary>
-    /// L.09c — UpgradeScreen: una riga per upgrade. Tech pattern: BaseScreen + RegisterSelf +
+    /// UpgradeScreen: una riga per upgrade. Tech pattern: BaseScreen + RegisterSelf +
     /// listener sul bottone di chiusura + pausa (Time.timeScale) e InputBlocked mentre è attivo.
     /// </summary>
     public class UpgradeScreen : BaseScreen, ISceneRegisterable
