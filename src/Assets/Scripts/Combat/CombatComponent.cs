@@ -19,8 +19,8 @@ namespace PriroRex
         private float _specialCooldownTimer;
         private float _attackTimer;
 
-        public event System.Action OnAttack;
-        public event System.Action OnSpecialAttack;
+        public event Action OnAttack;
+        public event Action OnSpecialAttack;
         public event Action<IDamageable, DamageData> OnHit;
         public float AttackDamageMultiplier { get; set; } = 1f;
         public float AttackCooldownMultiplier { get; set; } = 1f;
@@ -56,7 +56,7 @@ namespace PriroRex
             StartCoroutine(HitRoutine(origin, attackRadius, attackDamage, attackHitDelay, false));
         }
 
-        public event System.Action<EnemyController, DamageData> OnLightningHit;
+        public event Action<EnemyController, DamageData> OnLightningHit;
 
         public void TrySpecialAttack()
         {

@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace PriroRex
 {
-    [CreateAssetMenuAttribute(menuName = "Game/SkillDef")]
+    [CreateAssetMenu(menuName = "Game/SkillDef")]
     public class SkillDef : ScriptableObject
     {
         public string nameKey;

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.AI;
 
 namespace PriroRex
 {
@@ -19,19 +21,19 @@ namespace PriroRex
         [SerializeField] private float summonVfxLifetime = 3f;
 
         private EnemyController _controller;
-        private UnityEngine.AI.NavMeshAgent _agent;
+        private NavMeshAgent _agent;
         private EnemyAnimatorBridge _animBridge;
 
         private float _attackCooldown;
         private float _summonTimer;
         private float _patrolTimer;
         private Vector3 _patrolCenter;
-        private readonly System.Collections.Generic.List<EnemyController> _summoned = new System.Collections.Generic.List<EnemyController>();
+        private readonly List<EnemyController> _summoned = new List<EnemyController>();
 
         public void Initialize(EnemyController controller)
         {
             _controller = controller;
-            _agent = GetComponent<UnityEngine.AI.NavMeshAgent>();
+            _agent = GetComponent<NavMeshAgent>();
             _animBridge = GetComponent<EnemyAnimatorBridge>();
             _patrolCenter = transform.position;
             _summonTimer = summonInterval;
@@ -91,7 +93,7 @@ namespace PriroRex
             _patrolTimer = Random.Range(3f, 5f);
             Vector3 offset = Random.insideUnitSphere * _controller.Def.PatrolRadius;
             offset.y = 0f;
-            if (UnityEngine.AI.NavMesh.SamplePosition(_patrolCenter + offset, out UnityEngine.AI.NavMeshHit hit, _controller.Def.PatrolRadius, UnityEngine.AI.NavMesh.AllAreas))
+            if (NavMesh.SamplePosition(_patrolCenter + offset, out NavMeshHit hit, _controller.Def.PatrolRadius, NavMesh.AllAreas))
             {
                 _agent.SetDestination(hit.position);
             }
@@ -105,7 +107,7 @@ namespace PriroRex
             {
                 // Back away to preferred distance
                 Vector3 away = (transform.position - player.position).normalized * PreferredDistance;
-                if (UnityEngine.AI.NavMesh.SamplePosition(transform.position + away, out UnityEngine.AI.NavMeshHit hit, PreferredDistance, UnityEngine.AI.NavMesh.AllAreas))
+                if (NavMesh.SamplePosition(transform.position + away, out NavMeshHit hit, PreferredDistance, NavMesh.AllAreas))
                 {
                     _agent.SetDestination(hit.position);
                 }
@@ -172,7 +174,7 @@ namespace PriroRex
                 Vector3 offset = Quaternion.Euler(0f, rotation, 0f) * Vector3.forward * 2f;
                 Vector3 spawnPos = transform.position + offset;
 
-                if (UnityEngine.AI.NavMesh.SamplePosition(spawnPos, out UnityEngine.AI.NavMeshHit hit, 3f, UnityEngine.AI.NavMesh.AllAreas))
+                if (NavMesh.SamplePosition(spawnPos, out NavMeshHit hit, 3f, NavMesh.AllAreas))
                 {
                     spawnPos = hit.position;
                 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.AI;
 
 namespace PriroRex
 {
@@ -11,7 +12,7 @@ namespace PriroRex
         private const float TooCloseDistance = 3f;
 
         private EnemyController _controller;
-        private UnityEngine.AI.NavMeshAgent _agent;
+        private NavMeshAgent _agent;
         private EnemyAnimatorBridge _animBridge;
         private float _attackCooldown;
         private float _patrolTimer;
@@ -20,7 +21,7 @@ namespace PriroRex
         public void Initialize(EnemyController controller)
         {
             _controller = controller;
-            _agent = GetComponent<UnityEngine.AI.NavMeshAgent>();
+            _agent = GetComponent<NavMeshAgent>();
             _animBridge = GetComponent<EnemyAnimatorBridge>();
             _patrolCenter = transform.position;
         }
@@ -79,7 +80,7 @@ namespace PriroRex
             Vector3 offset = Random.insideUnitSphere * _controller.Def.PatrolRadius;
             offset.y = 0f;
 
-            if (UnityEngine.AI.NavMesh.SamplePosition(_patrolCenter + offset, out UnityEngine.AI.NavMeshHit hit, _controller.Def.PatrolRadius, UnityEngine.AI.NavMesh.AllAreas))
+            if (NavMesh.SamplePosition(_patrolCenter + offset, out NavMeshHit hit, _controller.Def.PatrolRadius, NavMesh.AllAreas))
             {
                 _agent.SetDestination(hit.position);
             }
@@ -94,7 +95,7 @@ namespace PriroRex
             {
                 // Back away to preferred distance
                 Vector3 away = (transform.position - player.position).normalized * PreferredDistance;
-                if (UnityEngine.AI.NavMesh.SamplePosition(transform.position + away, out UnityEngine.AI.NavMeshHit hit, PreferredDistance, UnityEngine.AI.NavMesh.AllAreas))
+                if (NavMesh.SamplePosition(transform.position + away, out NavMeshHit hit, PreferredDistance, NavMesh.AllAreas))
                 {
                     _agent.SetDestination(hit.position);
                 }

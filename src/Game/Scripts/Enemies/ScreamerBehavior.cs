@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.AI;
 
 namespace PriroRex
 {
@@ -15,7 +16,7 @@ namespace PriroRex
         [SerializeField] private float screamFlashInterval = 0.12f;
 
         private EnemyController _controller;
-        private UnityEngine.AI.NavMeshAgent _agent;
+        private NavMeshAgent _agent;
         private EnemyAnimatorBridge _animBridge;
         private float _cooldown;
         private bool _screaming;
@@ -23,7 +24,7 @@ namespace PriroRex
         public void Initialize(EnemyController controller)
         {
             _controller = controller;
-            _agent = GetComponent<UnityEngine.AI.NavMeshAgent>();
+            _agent = GetComponent<NavMeshAgent>();
             _animBridge = GetComponent<EnemyAnimatorBridge>();
         }
 
