@@ -10,9 +10,9 @@ namespace PriroRex
 
         public ResourceService(SaveData saveData)
         {
-            _amounts[0] = saveData.Ore;
-            _amounts[1] = saveData.Beer;
-            _amounts[2] = saveData.AncestralMemory;
+            _amounts[(int)ResourceType.Ore] = saveData.Ore;
+            _amounts[(int)ResourceType.Beer] = saveData.Beer;
+            _amounts[(int)ResourceType.AncestralMemory] = saveData.AncestralMemory;
         }
 
         public void Add(ResourceType type, int amount)
