@@ -18,7 +18,7 @@ namespace PriroRex.Example
         private const float FrameTime = 2f / 60f;
 
         private static InputAction Action(string name) => Assets.Input.FindActionMap("Player").FindAction(name);
-        private static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+        private static float ParseFloat(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
         /// <summary>Runs one command line; false once the game has quit.</summary>
         public static bool Execute(string line, TextWriter output)
@@ -30,9 +30,9 @@ namespace PriroRex.Example
                 switch (words[0].ToLowerInvariant())
                 {
                     case "look": Look(output); break;
-                    case "wait": EngineHost.Run(F(words[1])); break;
+                    case "wait": EngineHost.Run(ParseFloat(words[1])); break;
                     case "move":
-                        var (x, y, seconds) = (F(words[1]), F(words[2]), F(words[3])); // all read before the stick is held
+                        var (x, y, seconds) = (ParseFloat(words[1]), ParseFloat(words[2]), ParseFloat(words[3])); // all read before the stick is held
                         EngineHost.SetValue(Action("Move"), new Vector2(x, y));
                         EngineHost.Run(seconds);
                         EngineHost.SetValue(Action("Move"), Vector2.zero);

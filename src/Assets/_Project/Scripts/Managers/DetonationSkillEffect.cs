@@ -38,8 +38,8 @@ namespace PriroRex
                 EnemyController target = h.GetComponent<EnemyController>();
                 if (target == null || target == enemy) continue;
 
-                HealthComponent stats = target.GetComponent<HealthComponent>();
-                stats?.TakeDamage(new DamageData { Amount = _def.V1[Level], Type = DamageType.Fire });
+                HealthComponent health = target.GetComponent<HealthComponent>();
+                health?.TakeDamage(new DamageData { Amount = _def.V1[Level], Type = DamageType.Fire });
                 target.StatusEffects?.Add(new FireDoTEffect(_def.V3[Level], _def.V4[Level], null));
             }
         }

@@ -39,8 +39,8 @@ namespace PriroRex
                 EnemyController enemy = h.GetComponent<EnemyController>();
                 if (enemy == null) continue;
 
-                HealthComponent stats = enemy.GetComponent<HealthComponent>();
-                stats?.TakeDamage(new DamageData { Amount = _def.V1[Level], Type = DamageType.Fire, Source = Player.gameObject });
+                HealthComponent health = enemy.GetComponent<HealthComponent>();
+                health?.TakeDamage(new DamageData { Amount = _def.V1[Level], Type = DamageType.Fire, Source = Player.gameObject });
                 enemy.StatusEffects?.Add(new FireDoTEffect(_def.V3[Level], _def.V4[Level], null));
             }
         }

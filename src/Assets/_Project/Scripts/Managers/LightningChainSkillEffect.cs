@@ -52,11 +52,11 @@ namespace PriroRex
                 EnemyController enemy = h.GetComponentInParent<EnemyController>();
                 if (enemy == null || enemy == primary) continue;
 
-                HealthComponent stats = enemy.GetComponent<HealthComponent>();
-                if (stats != null && !stats.IsDead)
+                HealthComponent health = enemy.GetComponent<HealthComponent>();
+                if (health != null && !health.IsDead)
                 {
                     var chainDmg = new DamageData { Amount = _def.V1[Level], Type = DamageType.Lightning, Source = Player.gameObject };
-                    stats.TakeDamage(chainDmg);
+                    health.TakeDamage(chainDmg);
                     _combat.FireLightningHit(enemy, chainDmg);
                     VfxSpawner.Spawn(_def.VfxPrefab, enemy.transform.position, Quaternion.identity, null, 2.0f);
                     break;

@@ -37,8 +37,8 @@ namespace PriroRex
             {
                 EnemyController enemy = h.GetComponent<EnemyController>();
                 if (enemy == null) continue;
-                HealthComponent stats = enemy.GetComponent<HealthComponent>();
-                stats?.TakeDamage(new DamageData { Amount = reflected, Type = DamageType.Physical, Source = Player.gameObject });
+                HealthComponent health = enemy.GetComponent<HealthComponent>();
+                health?.TakeDamage(new DamageData { Amount = reflected, Type = DamageType.Physical, Source = Player.gameObject });
             }
         }
     }

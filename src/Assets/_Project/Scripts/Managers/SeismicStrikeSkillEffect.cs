@@ -45,9 +45,9 @@ namespace PriroRex
 
                 if (_def.V3[Level] > 0)
                 {
-                    HealthComponent stats = enemy.GetComponent<HealthComponent>();
-                    if (stats != null && !stats.IsDead)
-                        stats.TakeDamage(new DamageData { Amount = _def.V3[Level], Type = DamageType.Physical, Source = Player.gameObject });
+                    HealthComponent health = enemy.GetComponent<HealthComponent>();
+                    if (health != null && !health.IsDead)
+                        health.TakeDamage(new DamageData { Amount = _def.V3[Level], Type = DamageType.Physical, Source = Player.gameObject });
                 }
             }
         }
