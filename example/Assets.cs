@@ -27,7 +27,7 @@ namespace PriroRex.Example
         }
 
         // Five level values from first to last, evenly spaced.
-        private static float[] L(float first, float last) =>
+        private static float[] Levels(float first, float last) =>
             Enumerable.Range(0, 5).Select(i => first + (last - first) * i / 4f).ToArray();
 
         private static SkillDef Skill(SkillEffectType type, RuneCategory category, float[] v1, float[] v2 = null, float[] v3 = null, float[] v4 = null) =>
@@ -54,22 +54,22 @@ namespace PriroRex.Example
 
             Skills = Asset<SkillRegistry>("SkillRegistry", r => r.AllSkills = new List<SkillDef>
             {
-                Skill(SkillEffectType.FireDoT, RuneCategory.Fire, L(4, 12), L(3, 5)),
-                Skill(SkillEffectType.DashFireTrail, RuneCategory.Fire, L(4, 8), L(2, 4), L(2, 4)),
-                Skill(SkillEffectType.Detonation, RuneCategory.Fire, L(15, 40), L(3, 5), L(3, 7), L(2, 4)),
-                Skill(SkillEffectType.FireStrike, RuneCategory.Fire, L(20, 45), L(3, 5), L(4, 8), L(2, 4)),
-                Skill(SkillEffectType.LightningChain, RuneCategory.Lightning, L(10, 30), L(4, 6), L(0.2f, 0.4f)),
-                Skill(SkillEffectType.StaticCharge, RuneCategory.Lightning, L(0.5f, 1.5f)),
-                Skill(SkillEffectType.LightningSlow, RuneCategory.Lightning, L(0.3f, 0.5f), L(1.5f, 3)),
-                Skill(SkillEffectType.AttackSpeed, RuneCategory.Lightning, L(0.1f, 0.3f)),
-                Skill(SkillEffectType.ElectroShock, RuneCategory.Lightning, L(15, 35), L(4, 6)),
-                Skill(SkillEffectType.StoneArmor, RuneCategory.Earth, L(0.1f, 0.3f)),
-                Skill(SkillEffectType.Reflection, RuneCategory.Earth, L(0.25f, 0.6f), L(3, 5)),
-                Skill(SkillEffectType.SeismicStrike, RuneCategory.Earth, L(6, 10), L(4, 6), L(0, 20)),
-                Skill(SkillEffectType.Vitality, RuneCategory.Earth, L(20, 60)),
-                Skill(SkillEffectType.MightyStrike, RuneCategory.Might, L(0.1f, 0.5f)),
-                Skill(SkillEffectType.CritChance, RuneCategory.Might, L(0.05f, 0.25f)),
-                Skill(SkillEffectType.DashStrike, RuneCategory.Might, L(15, 35), L(2, 3)),
+                Skill(SkillEffectType.FireDoT, RuneCategory.Fire, Levels(4, 12), Levels(3, 5)),
+                Skill(SkillEffectType.DashFireTrail, RuneCategory.Fire, Levels(4, 8), Levels(2, 4), Levels(2, 4)),
+                Skill(SkillEffectType.Detonation, RuneCategory.Fire, Levels(15, 40), Levels(3, 5), Levels(3, 7), Levels(2, 4)),
+                Skill(SkillEffectType.FireStrike, RuneCategory.Fire, Levels(20, 45), Levels(3, 5), Levels(4, 8), Levels(2, 4)),
+                Skill(SkillEffectType.LightningChain, RuneCategory.Lightning, Levels(10, 30), Levels(4, 6), Levels(0.2f, 0.4f)),
+                Skill(SkillEffectType.StaticCharge, RuneCategory.Lightning, Levels(0.5f, 1.5f)),
+                Skill(SkillEffectType.LightningSlow, RuneCategory.Lightning, Levels(0.3f, 0.5f), Levels(1.5f, 3)),
+                Skill(SkillEffectType.AttackSpeed, RuneCategory.Lightning, Levels(0.1f, 0.3f)),
+                Skill(SkillEffectType.ElectroShock, RuneCategory.Lightning, Levels(15, 35), Levels(4, 6)),
+                Skill(SkillEffectType.StoneArmor, RuneCategory.Earth, Levels(0.1f, 0.3f)),
+                Skill(SkillEffectType.Reflection, RuneCategory.Earth, Levels(0.25f, 0.6f), Levels(3, 5)),
+                Skill(SkillEffectType.SeismicStrike, RuneCategory.Earth, Levels(6, 10), Levels(4, 6), Levels(0, 20)),
+                Skill(SkillEffectType.Vitality, RuneCategory.Earth, Levels(20, 60)),
+                Skill(SkillEffectType.MightyStrike, RuneCategory.Might, Levels(0.1f, 0.5f)),
+                Skill(SkillEffectType.CritChance, RuneCategory.Might, Levels(0.05f, 0.25f)),
+                Skill(SkillEffectType.DashStrike, RuneCategory.Might, Levels(15, 35), Levels(2, 3)),
             });
 
             Npcs = new[] { "smith", "hunter" }.Select(id => Asset<NpcDef>(id, n =>
